@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Photon.Pun;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +26,24 @@ internal static class Host
             Console.SetOut(console);
         }
         return output.ToString();
+    }
+
+    /// <summary>An item as the game spawns it: a PhotonView and a PhysGrabObject (with its Rigidbody).</summary>
+    public static GameObject Item(string name = "Item")
+    {
+        var item = new GameObject(name);
+        item.AddComponent<PhotonView>();
+        item.AddComponent<PhysGrabObject>();
+        return item;
+    }
+
+    public static Sound Sound(GameObject on) => new Sound { Source = on.AddComponent<AudioSource>() };
+
+    public static GameObject Child(GameObject parent, string name)
+    {
+        var child = new GameObject(name);
+        child.transform.SetParent(parent.transform);
+        return child;
     }
 
     public static void Near(Vector3 expected, Vector3 actual) =>
