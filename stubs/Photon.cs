@@ -65,13 +65,8 @@ namespace Photon.Realtime
 {
     public class Player
     {
-        internal Player(int actorNumber, bool isMasterClient)
-        {
-            ActorNumber = actorNumber;
-            IsMasterClient = isMasterClient;
-        }
+        internal Player(bool isMasterClient) => IsMasterClient = isMasterClient;
 
-        public int ActorNumber { get; }
         public bool IsMasterClient { get; }
     }
 }

@@ -133,7 +133,7 @@ public static class LevelHost
     public static PlayerAvatar Start(int gameMode)
     {
         Simulation.Clear();
-        PhotonNetwork.LocalPlayer = new Player(1, true);
+        PhotonNetwork.LocalPlayer = new Player(true);
         var managers = new GameObject("Managers");
         managers.AddComponent<GameManager>().gameMode = gameMode;
         managers.AddComponent<RunManager>();
