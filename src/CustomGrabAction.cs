@@ -51,6 +51,7 @@ namespace Dream_Team_Mod
         private bool previousGrabState = false;
         private float lastTriggerTime = -9999f;
         private Coroutine imageRoutine;
+        private GameObject spawnedUI;
 
         public override void Start()
         {
@@ -164,10 +165,12 @@ namespace Dream_Team_Mod
                     }
                 }
 
-                // Cancel existing image routine if grabbed again quickly
+                // Cancel existing image routine if grabbed again quickly, and remove the image it
+                // spawned, since the stopped routine never reaches its cleanup.
                 if (imageRoutine != null)
                 {
                     StopCoroutine(imageRoutine);
+                    if (spawnedUI != null) Destroy(spawnedUI);
                 }
 
                 imageRoutine = StartCoroutine(ShowScreenImageRoutine());
@@ -192,7 +195,7 @@ namespace Dream_Team_Mod
 
         private IEnumerator ShowScreenImageRoutine()
         {
-            GameObject spawnedUI = null;
+            spawnedUI = null;
 
             // If using a prefab (creates and destroys it)
             if (screenImagePrefab != null)

@@ -163,7 +163,7 @@ namespace Dream_Team_Mod
             sistemaBloqueado = true;
 
             if (palancaTransform != null)
-                yield return StartCoroutine(RotarPalancaHacia(Quaternion.Euler(inclinacionPalanca, 0f, 0f)));
+                yield return StartCoroutine(RotarPalancaHacia(rotacionInicialPalanca * Quaternion.Euler(inclinacionPalanca, 0f, 0f)));
             if (palancaTransform != null)
                 yield return StartCoroutine(RotarPalancaHacia(rotacionInicialPalanca));
 
@@ -212,7 +212,7 @@ namespace Dream_Team_Mod
             sistemaBloqueado = true;
 
             if (palancaTransform != null)
-                yield return StartCoroutine(RotarPalancaHacia(Quaternion.Euler(inclinacionPalanca, 0f, 0f)));
+                yield return StartCoroutine(RotarPalancaHacia(rotacionInicialPalanca * Quaternion.Euler(inclinacionPalanca, 0f, 0f)));
             if (palancaTransform != null)
                 yield return StartCoroutine(RotarPalancaHacia(rotacionInicialPalanca));
 

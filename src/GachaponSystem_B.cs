@@ -123,38 +123,41 @@ namespace Dream_Team_Mod
 
             List<int> indicesValidos = ObtenerIndicesValidosVitrina();
             bool tieneStock = indicesValidos.Count > 0;
+            // The master draws once and sends the draw in the RPC, so every client hides the same
+            // sphere and plays the same out-of-stock clip.
+            int sorteo = Random.Range(0, int.MaxValue);
 
             // In multiplayer only the master client starts anything. The RPC to All also runs the
             // sequence on the master itself.
             if (GameManager.instance.gameMode == 0)
             {
-                ProcesarGiroPalanca(tieneStock);
+                ProcesarGiroPalanca(tieneStock, sorteo);
             }
             else if (PhotonNetwork.IsMasterClient)
             {
-                photonView.RPC("SincronizarPalancaRPC", RpcTarget.All, tieneStock);
+                photonView.RPC("SincronizarPalancaRPC", RpcTarget.All, tieneStock, sorteo);
             }
         }
 
         [PunRPC]
-        private void SincronizarPalancaRPC(bool tieneStock, PhotonMessageInfo _info = default)
+        private void SincronizarPalancaRPC(bool tieneStock, int sorteo, PhotonMessageInfo _info = default)
         {
             // Ignores the call unless it came from the master client.
             if (!SemiFunc.MasterOnlyRPC(_info)) return;
-            ProcesarGiroPalanca(tieneStock);
+            ProcesarGiroPalanca(tieneStock, sorteo);
         }
 
-        private void ProcesarGiroPalanca(bool tieneStock)
+        private void ProcesarGiroPalanca(bool tieneStock, int sorteo)
         {
             if (tieneStock)
             {
                 EnemyDirector.instance.SetInvestigate(base.transform.position, 15f);
-                StartCoroutine(SecuenciaMecanicaGachapon());
+                StartCoroutine(SecuenciaMecanicaGachapon(sorteo));
             }
             else
             {
                 EnemyDirector.instance.SetInvestigate(base.transform.position, 4f);
-                StartCoroutine(SecuenciaPalancaVaciaSincronizada());
+                StartCoroutine(SecuenciaPalancaVaciaSincronizada(sorteo));
             }
         }
 
@@ -162,12 +165,12 @@ namespace Dream_Team_Mod
         /// With default settings the animation lasts about 3.8 s (0.25 + 0.25 + 1.3 + 2). Stock is
         /// checked again afterwards, and if nothing is left the out-of-stock sound plays instead.
         /// </summary>
-        private IEnumerator SecuenciaMecanicaGachapon()
+        private IEnumerator SecuenciaMecanicaGachapon(int sorteo)
         {
             sistemaBloqueado = true;
 
             if (palancaTransform != null)
-                yield return StartCoroutine(RotarPalancaHacia(Quaternion.Euler(inclinacionPalanca, 0f, 0f)));
+                yield return StartCoroutine(RotarPalancaHacia(rotacionInicialPalanca * Quaternion.Euler(inclinacionPalanca, 0f, 0f)));
             if (palancaTransform != null)
                 yield return StartCoroutine(RotarPalancaHacia(rotacionInicialPalanca));
 
@@ -196,7 +199,7 @@ namespace Dream_Team_Mod
             {
                 // The draw is uniform among active spheres only. Hidden ones are skipped without
                 // shifting the indices of the rest.
-                int indiceElegidoEnListaValida = Random.Range(0, indicesValidos.Count);
+                int indiceElegidoEnListaValida = sorteo % indicesValidos.Count;
                 int indiceReal = indicesValidos[indiceElegidoEnListaValida];
 
                 GameObject bolaADesactivar = esferasVitrina[indiceReal];
@@ -223,7 +226,7 @@ namespace Dream_Team_Mod
             {
                 if (sonidosSinStock != null && sonidosSinStock.Length > 0)
                 {
-                    int indiceAleatorio = Random.Range(0, sonidosSinStock.Length);
+                    int indiceAleatorio = sorteo % sonidosSinStock.Length;
                     Sound sonidoElegido = sonidosSinStock[indiceAleatorio];
                     
                     if (sonidoElegido != null)
@@ -234,20 +237,20 @@ namespace Dream_Team_Mod
             sistemaBloqueado = false;
         }
 
-        private IEnumerator SecuenciaPalancaVaciaSincronizada()
+        private IEnumerator SecuenciaPalancaVaciaSincronizada(int sorteo)
         {
             // After an empty pull the machine stays locked 3 s past the lever animation, which is
             // longer than the 2 s cooldown.
             sistemaBloqueado = true;
 
             if (palancaTransform != null)
-                yield return StartCoroutine(RotarPalancaHacia(Quaternion.Euler(inclinacionPalanca, 0f, 0f)));
+                yield return StartCoroutine(RotarPalancaHacia(rotacionInicialPalanca * Quaternion.Euler(inclinacionPalanca, 0f, 0f)));
             if (palancaTransform != null)
                 yield return StartCoroutine(RotarPalancaHacia(rotacionInicialPalanca));
 
             if (sonidosSinStock != null && sonidosSinStock.Length > 0)
             {
-                int indiceAleatorio = Random.Range(0, sonidosSinStock.Length);
+                int indiceAleatorio = sorteo % sonidosSinStock.Length;
                 Sound sonidoElegido = sonidosSinStock[indiceAleatorio];
                 
                 if (sonidoElegido != null)

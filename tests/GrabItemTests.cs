@@ -72,6 +72,28 @@ public class GrabItemTests
     }
 
     [Fact]
+    public void CustomGrabActionRegrabbedWhileItsSpawnedImageShowsLeavesOnlyTheNewImage()
+    {
+        PlayerAvatar player = LevelHost.Start(0);
+        GameObject item = Host.Item();
+        CustomGrabAction action = GrabAction(item, null);
+        action.screenImagePrefab = new GameObject("Image");
+        action.imageDuration = 3f;
+        var grab = item.GetComponent<PhysGrabObject>();
+        Simulation.Frame();
+
+        player.physGrabber.Grab(grab);
+        Simulation.Frame();
+        player.physGrabber.ReleaseObject(0);
+        Simulation.Run(1.6f);
+        player.physGrabber.Grab(grab);
+        Simulation.Frame();
+        Assert.Single(Simulation.objects, o => o.name == "Image(Clone)");
+        Simulation.Run(3f);
+        Assert.DoesNotContain(Simulation.objects, o => o.name == "Image(Clone)");
+    }
+
+    [Fact]
     public void HoldAudioItemLoopsAClipWhileHeldAndStopsOnRelease()
     {
         PlayerAvatar player = LevelHost.Start(0);

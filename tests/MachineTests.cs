@@ -186,6 +186,24 @@ public class MachineTests
     }
 
     [Fact]
+    public void GachaponBHidesTheSphereThatTheMastersDrawPicksOnEveryClient()
+    {
+        LevelHost.Start(1);
+        var (machine, _, _, body, exit) = Machine();
+        GachaponSystem_B gachapon = machine.AddComponent<GachaponSystem_B>();
+        (gachapon.cuerpoMaquinaTransform, gachapon.puntoSalidaSpawn) = (body, exit);
+        List<GameObject> spheres = gachapon.esferasVitrina = Spheres(body);
+        gachapon.prefabsRecompensas = Enumerable.Range(0, 3).Select(i => Body("Prize" + i, Vector3.zero)).ToList();
+        Simulation.Frame();
+
+        // What each client runs when the master's pull reaches it.
+        machine.GetComponent<Photon.Pun.PhotonView>().RPC("SincronizarPalancaRPC", Photon.Pun.RpcTarget.All, true, 2);
+        Simulation.Run(2.1f);
+        Assert.Equal(new[] { true, true, false }, spheres.Select(s => s.activeSelf));
+        Assert.NotNull(Spawned("Prize2"));
+    }
+
+    [Fact]
     public void GachaponBWithAnEmptyGlassPlaysAnOutOfStockSoundAndStaysLockedThreeSeconds()
     {
         LevelHost.Start(0);
